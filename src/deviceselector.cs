@@ -63,7 +63,7 @@ public class deviceselector : MonoBehaviour {
 		for (int i = 0; i < olditemlistparent.transform.childCount; i++) {
 			GameObject gg = olditemlistparent.transform.GetChild(i).gameObject;
 			if (gg.activeSelf) {
-				string descc= talsaromain.tolanguagespecific2(gg.GetComponentInChildren<Text>().text);
+				string descc= mirandamain.tolanguagespecific2(gg.GetComponentInChildren<Text>().text);
 				string descc2 = descc.ToLower();
 				if (filter.text.Length == 0 || descc2.IndexOf(filter.text.ToLower()) >= 0) {
 					// The child index is passed as the original index so a clicked cell can be
@@ -157,7 +157,7 @@ public class deviceselector : MonoBehaviour {
 				}
 				return;
 			}
-			cats.AddCell(pleaseaddcatpos, talsaromain.tolanguagespecific2(pleasaddcats[pleaseaddcatpos].text), oldcats.gameObject, catoriindex[pleaseaddcatpos],0);
+			cats.AddCell(pleaseaddcatpos, mirandamain.tolanguagespecific2(pleasaddcats[pleaseaddcatpos].text), oldcats.gameObject, catoriindex[pleaseaddcatpos],0);
 			++pleaseaddcatpos;
 		}
 	}

@@ -132,6 +132,28 @@ public partial class subcustom : MonoBehaviour
         TM.text = "";
     }
 
+    IEnumerator DownloadAndCache()
+    {
+        UnityWebRequest www = UnityWebRequest.Get(address);
+        UnityWebRequestAsyncOperation operation = www.SendWebRequest();
+        StartCoroutine(DownloadProgress(operation));
+        yield return operation;
+
+        // A failed download loads nothing; a later cold start or refresh tries again.
+        if (www.result != UnityWebRequest.Result.Success)
+        {
+            Debug.LogError(www.error);
+            yield break;
+        }
+
+        LoadedAssetBundle = AssetBundle.LoadFromMemory(www.downloadHandler.data);
+        abloaded = true;
+        reset();
+        // Update hides the lights and takes the camera that the loaded scene replaces.
+        pleaseprocesslights = true;
+        pleaseprocesscamera = 1;
+    }
+
     void coldstart()
     {
         // The download starts only when no bundle is loaded, so repeated cold starts or refreshes

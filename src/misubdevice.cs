@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Names a part of a device.
+/// </summary>
+public class misubdevice : MonoBehaviour {
+	public string subdevicename = "";
+}
