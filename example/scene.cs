@@ -26,11 +26,19 @@ public static class scene {
 		new GameObject("Main").AddComponent<mirandamain>();
 		new GameObject("Gateway").AddComponent<gateway>();
 		mbot();
+		wall();
+		new GameObject("Directional Light").AddComponent<Light>();
+	}
+
+	/// <summary>
+	/// A wall whose face is 1 m ahead of the robot's ultrasonic sensor.
+	/// </summary>
+	public static GameObject wall() {
 		GameObject wall = new GameObject("Wall");
 		wall.transform.position = new Vector3(0, 0, 1.15f);
 		wall.transform.localScale = new Vector3(2, 1, 0.1f);
 		wall.AddComponent<BoxCollider>();
-		new GameObject("Directional Light").AddComponent<Light>();
+		return wall;
 	}
 
 	public static GameObject mbot() {
