@@ -281,12 +281,12 @@ public class subbasicdoublefix2 : MonoBehaviour
         // Allows to correct the small variations for an exact match (when rigid fix linked)
         if (perfectjoint)
         {
-            // While physics runs, the pose recorded before play is put back every frame. Only the
-            // X and Z angles are pinned; Y keeps whatever the simulation gives.
+            // While physics runs, the pose recorded before play is put back every frame, all three
+            // angles included.
             if (Physics.autoSimulation == true)
             {
                 gameObject.transform.localPosition = new Vector3(_localX, _localY, _localZ);
-                gameObject.transform.localEulerAngles = new Vector3(_localRX, gameObject.transform.localEulerAngles.y, _localRZ);
+                gameObject.transform.localEulerAngles = new Vector3(_localRX, _localRY, _localRZ);
             }
             else
             {

@@ -408,7 +408,7 @@ public class subbasictranslationex : MonoBehaviour, IFunction
 			language.newlang = s0;
 			ss += ".";
 		}
-		ss += "setposition";
+		ss += "setpos";
 		// Adds two entries: an example call with 20 cm, then a usage hint in the current language.
 		Array.Resize(ref pwords, pwords.Length + 2);
 		pwords[pwords.Length - 2] = ss + "(20)";

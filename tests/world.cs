@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -13,6 +14,23 @@ public class world : IDisposable {
 	public static void frames(int n) {
 		for (int i = 0; i < n; i++)
 			Engine.Frame();
+	}
+
+	/// <summary>
+	/// What a runs prints, on standard output and standard error.
+	/// </summary>
+	public static string printed(Action a) {
+		TextWriter output = Console.Out, error = Console.Error;
+		StringWriter w = new StringWriter();
+		Console.SetOut(w);
+		Console.SetError(w);
+		try {
+			a();
+		} finally {
+			Console.SetOut(output);
+			Console.SetError(error);
+		}
+		return w.ToString();
 	}
 
 	public virtual void Dispose() {
