@@ -50,10 +50,10 @@ public class subbasicbody : MonoBehaviour
                         ((Texture2D)i.texture).LoadImage(data);
 
                         // After LoadImage the texture takes the PNG's own size, so a non-100x100
-                        // image is detected here.
+                        // image is detected and reported here.
                         if (((Texture2D)i.texture).height != 100 || ((Texture2D)i.texture).width != 100)
                         {
-                            language.gettranslation("Impossible de charger la vignette");
+                            Debug.LogError(language.gettranslation("Impossible de charger la vignette"));
                         }
                     }
                 }
