@@ -6,7 +6,6 @@ namespace UnityEngine.SceneManagement {
 	public enum LoadSceneMode { Single, Additive }
 
 	public struct Scene {
-		public string path;
 		public bool isLoaded;
 	}
 
@@ -22,6 +21,6 @@ namespace UnityEngine.SceneManagement {
 			loaded.Remove(path);
 			return new AsyncOperation { isDone = true, progress = 1 };
 		}
-		public static Scene GetSceneByPath(string path) => new Scene { path = path, isLoaded = loaded.Contains(path) };
+		public static Scene GetSceneByPath(string path) => new Scene { isLoaded = loaded.Contains(path) };
 	}
 }

@@ -13,18 +13,15 @@ namespace SimpleFileBrowser {
 		public delegate void OnCancel();
 		public static int Mode;
 		public static string lang;
-		static string[] filters;
 
 		public static void reset() {
-			filters = null;
 		}
 		public static void SetFilters(bool showAllFilesFilter, string[] extensions) {
-			filters = extensions;
 		}
 
 		public static void ShowLoadDialog(OnSuccess onSuccess, OnCancel onCancel, bool folderMode, string initialPath,
 			string title, string loadButtonText, string cancelButtonText, string extra) {
-			Console.WriteLine(title + (filters == null ? "" : " (" + string.Join(", ", filters) + ")") + ": ");
+			Console.WriteLine(title + ": ");
 			string path = Console.ReadLine();
 			if (string.IsNullOrEmpty(path))
 				onCancel?.Invoke();

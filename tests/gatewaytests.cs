@@ -205,3 +205,28 @@ public class gatewaytests : world, IClassFixture<gatewaytests.app> {
 		Assert.Equal("talsaroversionis1.037", ask("whatistalsaroversion?"));
 	}
 }
+
+public class gatewayretrytests : world {
+	[Fact]
+	public void the_gateway_tries_again_5_s_after_a_failed_try() {
+		DateTime start = DateTime.Now;
+		gateway g = new GameObject("Gateway").AddComponent<gateway>();
+		for (int i = 0; i < 50; i++) {
+			Engine.Frame();
+			Thread.Sleep(10);
+		}
+		Assert.False(g.connected);
+		bridge peer = new bridge();
+		peer.start();
+		try {
+			while (!g.connected && DateTime.Now - start < TimeSpan.FromSeconds(8)) {
+				Engine.Frame();
+				Thread.Sleep(10);
+			}
+			Assert.True(g.connected);
+			Assert.True(DateTime.Now - start > TimeSpan.FromSeconds(5));
+		} finally {
+			peer.stop();
+		}
+	}
+}
