@@ -98,6 +98,7 @@ public class deviceselector : MonoBehaviour {
 				if (gcats.m_centerCellIndex >= 0 && gcats.m_centerCellIndex < gcats.m_cellContainer.Count) {
 					int originalindex = gcats.m_cellContainer[gcats.m_centerCellIndex].GetComponent<CellController>()._oldindex;
 					string desc = gcats.m_cellContainer[gcats.m_centerCellIndex].GetComponent<CellController>()._desc.text;
+					lastcat = desc;
 					if (goldcats.options[goldcats.value].text != desc) {
 						// Items refill 10 Update frames later, giving the Dropdown change time to
 						// swap the visible children first.

@@ -124,10 +124,11 @@ public class subbasicrotationex : MonoBehaviour,IFunction
     void play()
     {
         Vector3 ax=this.rotationaxis;
-        // The axis is converted to world space before the dominant component is picked. The result
-        // still indexes local Euler angles in Update.
-        ax=this.transform.localToWorldMatrix.MultiplyVector(ax);
+        // The axis is turned into the parent's frame, the one of the local Euler angles that
+        // Update writes, before the dominant component is picked.
+        ax=this.transform.localRotation*ax;
         dom=dominant(ax);
+        lastangle=float.NaN;
 
         HingeJoint hj= GetComponent<HingeJoint>();
         if(hj)
@@ -542,6 +543,8 @@ public class subbasicrotationex : MonoBehaviour,IFunction
     float _localRX;
     float _localRY;
     float _localRZ;
+    // The wheel's raw angle at the last pass of the formula; NaN until a run's first pass.
+    float lastangle=float.NaN;
     // Update is called once per frame
     void Update()
     {
@@ -588,10 +591,11 @@ public class subbasicrotationex : MonoBehaviour,IFunction
                     }
                 }
             }
-            // targetposition is compared with the raw angle, not the interpolated one. The raw
-            // angle is stored first and is replaced only if a segment matches.
-            if(targetposition!=angle)
+            // Applied when the raw angle changes, on a run's first pass, or when the target was set
+            // elsewhere. The raw angle is stored first and is replaced only if a segment matches.
+            if(targetposition!=angle || lastangle!=angle)
             {
+                lastangle=angle;
                 targetposition=angle;
                 if(ainterpolate!=null && ainterpolate.Length>0)
                 {

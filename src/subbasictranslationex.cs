@@ -155,14 +155,14 @@ public class subbasictranslationex : MonoBehaviour, IFunction
 	}
 
 	/// <summary>
-	/// Converts the local axis to world space to choose the dominant world axis that Update uses
-	/// for forced joints; then connects the joint to the parent's Rigidbody, or to the part named
-	/// in otherobjectname.
+	/// Turns the local axis into the parent's frame, the one of the local position that Update
+	/// writes for forced joints, to choose its dominant axis; then connects the joint to the
+	/// parent's Rigidbody, or to the part named in otherobjectname.
 	/// </summary>
 	private void play()
 	{
 		Vector3 axe = translationaxis;
-		axe = transform.localToWorldMatrix.MultiplyVector(axe);
+		axe = transform.localRotation * axe;
 		dom = dominant(axe);
 
 		SliderJoint myj = GetComponent<SliderJoint>();

@@ -62,13 +62,6 @@ namespace UnityEngine {
 		}
 	}
 
-	public struct Matrix4x4 {
-		Quaternion rotation;
-		Vector3 scale;
-		public static Matrix4x4 TRS(Vector3 position, Quaternion rotation, Vector3 scale) => new Matrix4x4 { rotation = rotation, scale = scale };
-		public Vector3 MultiplyVector(Vector3 v) => rotation * Vector3.Scale(scale, v);
-	}
-
 	public struct Color {
 		public float r, g, b, a;
 		public Color(float r, float g, float b, float a = 1) { this.r = r; this.g = g; this.b = b; this.a = a; }

@@ -217,6 +217,5 @@ namespace UnityEngine {
 			set => rotation = Quaternion.Euler(value.x, value.y, value.z);
 		}
 		public Vector3 forward => rotation * Vector3.forward;
-		public Matrix4x4 localToWorldMatrix => Matrix4x4.TRS(position, rotation, lossyScale);
 	}
 }

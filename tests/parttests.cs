@@ -199,6 +199,10 @@ public class parttests : world {
 		wheel.localEulerAngles = new Vector3(30, 0, 0);
 		frames(1);
 		Assert.Equal(45, arm.targetposition, 3);
+		// Also when the new angle equals the mapped target.
+		wheel.localEulerAngles = new Vector3(45, 0, 0);
+		frames(1);
+		Assert.Equal(67.5f, arm.targetposition, 3);
 
 		arm.aformula = "angleof(Servo)";
 		frames(1);
@@ -207,6 +211,14 @@ public class parttests : world {
 		arm.aformula = "angleof(Left wheel)";
 		frames(1);
 		Assert.Equal(0, arm.targetposition);
+
+		// And on a run's first pass, whatever the target was.
+		arm.ainterpolate = "0,10,360,100";
+		wheel.localEulerAngles = new Vector3(0, 0, 0);
+		ms(arm)._externplay();
+		Physics.autoSimulation = true;
+		frames(1);
+		Assert.Equal(10, arm.GetComponent<HingeJoint>().spring.targetPosition, 3);
 	}
 
 	[Fact]
@@ -241,6 +253,22 @@ public class parttests : world {
 		Assert.Equal(0.2f, fix.transform.localPosition.y, 5);
 		Assert.Equal(30, fix.transform.localEulerAngles.y, 3);
 		Assert.Equal(10, fix.transform.localEulerAngles.x, 3);
+
+		// On a turned robot the forced axis is the one the parent sees.
+		robot.transform.localEulerAngles = new Vector3(0, 90, 0);
+		hinge.rotationaxis = slide.translationaxis = new Vector3(1, 0, 0);
+		Physics.autoSimulation = false;
+		hinge.transform.localEulerAngles = slide.transform.localEulerAngles = new Vector3(0, 0, 0);
+		slide.transform.localPosition = new Vector3(0, 0.1f, 0);
+		frames(1);
+		ms(hinge)._externplay();
+		ms(slide)._externplay();
+		hinge.targetposition = 30;
+		slide.targetposition = 0.2f;
+		Physics.autoSimulation = true;
+		frames(1);
+		Assert.Equal((30f, 0f, 0f), (hinge.transform.localEulerAngles.x, hinge.transform.localEulerAngles.y, hinge.transform.localEulerAngles.z));
+		Assert.Equal((0.2f, 0.1f, 0f), (slide.transform.localPosition.x, slide.transform.localPosition.y, slide.transform.localPosition.z));
 	}
 
 	[Fact]

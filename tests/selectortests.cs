@@ -125,6 +125,18 @@ public class selectortests : world {
 		Assert.Equal(2, cats.m_selectIndex);
 		Assert.Equal(0, dropdown.value);
 		Assert.Equal(new[] { "Cube", "LED strip", "Sphere" }, labels(devs));
+
+		// A category the wheel chose is the one a rebuild centres and checks.
+		Input.SetAxis("Mouse ScrollWheel", -1);
+		frames(1);
+		Input.SetAxis("Mouse ScrollWheel", 0);
+		frames(20);
+		sel.oncloseselector();
+		sel.onpenselector();
+		frames(4);
+		Assert.Equal(new[] { "mBot" }, labels(devs));
+		Assert.True(cell(cats, "robots").ischecked);
+		Assert.Equal(1, cats.m_centerCellIndex);
 	}
 
 	[Fact]
