@@ -10,7 +10,7 @@ public class sounds : MonoBehaviour {
 
 	public void startplay() {
 		const int rate = 44100;
-		float[] data = new float[rate * duration / 1000];
+		float[] data = new float[(long)rate * duration / 1000];
 		for (int i = 0; i < data.Length; i++) {
 			data[i] = (float)Math.Sin(2 * Math.PI * frequency * i / rate);
 		}

@@ -146,6 +146,9 @@ public partial class subcustom : MonoBehaviour
             yield break;
         }
 
+        // A download that ends after another one loaded its bundle keeps that bundle.
+        if (LoadedAssetBundle != null)
+            yield break;
         LoadedAssetBundle = AssetBundle.LoadFromMemory(www.downloadHandler.data);
         abloaded = true;
         reset();
@@ -156,8 +159,8 @@ public partial class subcustom : MonoBehaviour
 
     void coldstart()
     {
-        // The download starts only when no bundle is loaded, so repeated cold starts or refreshes
-        // do not download again.
+        // The download starts only when no bundle is loaded, so cold starts or refreshes after a
+        // load do not download again.
         if (LoadedAssetBundle == null)
         {
             StartCoroutine(DownloadAndCache());

@@ -116,7 +116,7 @@ public class bodytests : world {
 		return c;
 	}
 	static void until(Func<bool> done) {
-		for (int i = 0; i < 500 && !done(); i++) {
+		for (int i = 0; i < 5000 && !done(); i++) {
 			Engine.Frame();
 			Thread.Sleep(2);
 		}
@@ -167,12 +167,17 @@ public class bodytests : world {
 		using HttpListener server = new HttpListener();
 		server.Prefixes.Add("http://127.0.0.1:18081/");
 		server.Start();
+		int served = 0;
 		Task.Run(async () => {
-			HttpListenerContext ctx = await server.GetContextAsync();
-			byte[] data = File.ReadAllBytes(bundle());
-			ctx.Response.ContentLength64 = data.Length;
-			ctx.Response.OutputStream.Write(data);
-			ctx.Response.Close();
+			while (true) {
+				HttpListenerContext ctx = await server.GetContextAsync();
+				await Task.Delay(300);
+				byte[] data = File.ReadAllBytes(bundle());
+				ctx.Response.ContentLength64 = data.Length;
+				ctx.Response.OutputStream.Write(data);
+				ctx.Response.Close();
+				served++;
+			}
 		});
 		GameObject light = new GameObject("Directional Light");
 		light.AddComponent<Light>();
@@ -184,10 +189,16 @@ public class bodytests : world {
 
 		Assert.Equal(-1, alone.mbs._externspawned(out string error));
 		Assert.Equal("This object must have a parent object", error);
+		AssetBundle loaded = null;
 		string log = printed(() => {
 			ms(web)._externcoldstart();
 			ms(broken)._externcoldstart();
+			// A refresh during the download starts a second one; the part keeps the first bundle.
+			Thread.Sleep(150);
+			ms(web)._externrefresh();
 			until(() => web.abloaded);
+			loaded = web.LoadedAssetBundle;
+			until(() => served == 2 && web.TM.text == "");
 			frames(2);
 		});
 		Assert.True(SceneManager.GetSceneByPath(first).isLoaded);
@@ -196,6 +207,9 @@ public class bodytests : world {
 		Assert.False(broken.abloaded);
 		Assert.Null(broken.LoadedAssetBundle);
 		Assert.True(broken.GetComponent<MeshRenderer>().enabled);
+		Assert.Same(loaded, web.LoadedAssetBundle);
+		UnityEngine.Object.Destroy(web.gameObject);
+		Assert.False(loaded);
 	}
 
 	static msubsystem ms(Component c) => c.GetComponent<msubsystem>();

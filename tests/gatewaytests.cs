@@ -122,6 +122,9 @@ public class gatewaytests : world, IClassFixture<gatewaytests.app> {
 		Assert.True(buzzer.GetComponent<AudioSource>().isPlaying);
 		frames(26);
 		Assert.False(buzzer.GetComponent<AudioSource>().isPlaying);
+		// Up to 65,535 ms is a valid tone: 262 Hz for 60 s.
+		write("mBot", "ff 55 07 00 02 22 06 01 60 ea");
+		Assert.Equal(60, buzzer.GetComponent<AudioSource>().clip.length, 3);
 
 		// Left 100 and right 50: the first wheel takes the right speed, the second the left one
 		// negated.
