@@ -16,7 +16,7 @@ namespace UnityEngine {
 		public float spring, damper, targetPosition;
 	}
 	public struct JointMotor {
-		public float targetVelocity, force;
+		public float targetVelocity;
 	}
 	public class Joint : Component {
 		public Rigidbody connectedBody;

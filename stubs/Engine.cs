@@ -34,7 +34,6 @@ namespace UnityEngine {
 			SynchronizationContext previous = SynchronizationContext.Current;
 			SynchronizationContext.SetSynchronizationContext(context);
 			try {
-				Time.deltaTime = 0.02f;
 				Time.time += 0.02f;
 				List<MonoBehaviour> scripts = new List<MonoBehaviour>();
 				foreach (GameObject go in GameObject.scene.ToArray())

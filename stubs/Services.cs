@@ -6,7 +6,6 @@ using System.Collections.Generic;
 namespace UnityEngine {
 	public static class Time {
 		public static float time;
-		public static float deltaTime;
 	}
 
 	public static class Debug {
