@@ -217,8 +217,10 @@ public class deviceselector : MonoBehaviour {
 		}
 	}
 	public void ondownbuttoncat() {
-		// Clamps a stale index, for example after the cells were cleared. The list must not be
-		// empty, or the indexing below throws.
+		// While the cells are cleared and not yet re-added there is no cell to move to; a stale
+		// index, for example one from before the cells were cleared, is clamped.
+		if (cats.m_cellContainer.Count == 0)
+			return;
 		if (cats.m_selectIndex >= cats.m_cellContainer.Count) {
 			cats.m_selectIndex = 0;
 		}
@@ -234,6 +236,8 @@ public class deviceselector : MonoBehaviour {
 
 	}
 	public void onupbuttoncat() {
+		if (cats.m_cellContainer.Count == 0)
+			return;
 		if (cats.m_selectIndex >= cats.m_cellContainer.Count) {
 			cats.m_selectIndex = 0;
 		}

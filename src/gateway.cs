@@ -92,6 +92,7 @@ public class gateway : MonoBehaviour
 			connecting = false;
 			connected = false;
 		};
+		connecting = true;
 		websocket.Connect();
 	}
 	
@@ -212,7 +213,7 @@ public class gateway : MonoBehaviour
 													// 0..1023.
 													intensity = (float)ss[0].intensity * 1023;
 													if (port == 3 || port == 4) {
-														string subdevicename = port == 3 ? "Lightsensor1": "Lightsensor1";
+														string subdevicename = port == 3 ? "Lightsensor1": "Lightsensor2";
 														for(int i=0;i<ss.Length;i++) {
 															misubdevice misub= ss[i].GetComponent<misubdevice>();
 															if (misub!=null && misub.subdevicename == subdevicename) {
@@ -532,7 +533,7 @@ public class gateway : MonoBehaviour
 												result[3] = 2;
 												float intensity = 0;
 												if (ss.Length > 0) {
-													string subdevicename = port == 3 ? "Lightsensor1" : "Lightsensor1";
+													string subdevicename = port == 3 ? "Lightsensor1" : "Lightsensor2";
 													for (int i = 0; i < ss.Length; i++) {
 														misubdevice misub = ss[i].GetComponent<misubdevice>();
 														if (misub != null && misub.subdevicename == subdevicename) {

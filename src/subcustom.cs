@@ -59,9 +59,10 @@ public partial class subcustom : MonoBehaviour
         {
             for (int i = 0; i < scenePath.Length; i++)
             {
-                // Scenes from the previous load are unloaded before the bundle's scenes are read
-                // again, so repeated resets do not stack copies.
-                SceneManager.UnloadScene(scenePath[i]);
+                // Scenes from the previous load that are still loaded are unloaded before the
+                // bundle's scenes are read again, so repeated resets do not stack copies.
+                if (SceneManager.GetSceneByPath(scenePath[i]).isLoaded)
+                    SceneManager.UnloadScene(scenePath[i]);
             }
         }
 

@@ -16,7 +16,14 @@ namespace UnityEngine.SceneManagement {
 				loaded.Clear();
 			loaded.Add(path);
 		}
-		public static bool UnloadScene(string path) => loaded.Remove(path);
+		/// <summary>
+		/// As in Unity, a scene that is not loaded can't be unloaded.
+		/// </summary>
+		public static bool UnloadScene(string path) {
+			if (!loaded.Remove(path))
+				throw new System.ArgumentException("The scene " + path + " is not loaded");
+			return true;
+		}
 		public static AsyncOperation UnloadSceneAsync(string path) {
 			loaded.Remove(path);
 			return new AsyncOperation { isDone = true, progress = 1 };

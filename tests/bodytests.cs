@@ -145,7 +145,10 @@ public class bodytests : world {
 		Assert.Equal(new Vector3(0, 5, -10), main.transform.position);
 		Assert.False(cam.enabled || cam.GetComponent<AudioListener>().enabled || cam.gameObject.activeSelf);
 
-		// The body's reset reloads the scene; a refresh does not download again.
+		// The body's reset reloads the scene, the only one loaded; a refresh does not download again.
+		robot.GetComponent<substub>().sexternreset();
+		Assert.True(SceneManager.GetSceneByPath(first).isLoaded);
+		Assert.False(SceneManager.GetSceneByPath(second).isLoaded);
 		SceneManager.UnloadScene(first);
 		robot.GetComponent<substub>().sexternreset();
 		Assert.True(SceneManager.GetSceneByPath(first).isLoaded);
@@ -163,7 +166,7 @@ public class bodytests : world {
 
 	[Fact]
 	public void a_custom_part_downloads_over_http_and_a_failed_download_loads_nothing() {
-		SceneManager.UnloadScene(first);
+		SceneManager.UnloadSceneAsync(first);
 		using HttpListener server = new HttpListener();
 		server.Prefixes.Add("http://127.0.0.1:18081/");
 		server.Start();
