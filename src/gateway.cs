@@ -17,7 +17,7 @@ public class gateway : MonoBehaviour
 	public bool connected;
 	public bool connecting;
 
-	int devicelustpublishtime;
+	int devicelistpublishtime;
 	/// <summary>
 	/// Closes the socket only when it is known to be open.
 	/// </summary>
@@ -97,7 +97,7 @@ public class gateway : MonoBehaviour
 	}
 	
 	void Start() {
-		devicelustpublishtime = Environment.TickCount;
+		devicelistpublishtime = Environment.TickCount;
 		try {
 			connect();
 		} catch(Exception e) {
@@ -117,7 +117,7 @@ public class gateway : MonoBehaviour
 			}
 			// Device list is sent as "devicelistis:" followed by display names joined with ";",
 			// and may be empty. Only names matched by these internal-name checks are listed.
-			if (connected && websocket!=null && Environment.TickCount - devicelustpublishtime > 4000) {
+			if (connected && websocket!=null && Environment.TickCount - devicelistpublishtime > 4000) {
 				string ss = "";
 				msystem[] mm = FindObjectsOfType<msystem>();
 				for (int i = 0; i < mm.Length; i++) {
@@ -140,7 +140,7 @@ public class gateway : MonoBehaviour
 					}
 				}
 				websocket.Send(System.Text.Encoding.UTF8.GetBytes("devicelistis:"+ss));
-				devicelustpublishtime = Environment.TickCount;
+				devicelistpublishtime = Environment.TickCount;
 			}
 		} catch(Exception e) {
 			Debug.Log(e.ToString());
@@ -168,12 +168,12 @@ public class gateway : MonoBehaviour
 						int action = datain[dataindex];
 						if (dataindex + 1 < datain.Length) {
 							dataindex++;
-							int devideid = datain[dataindex];
+							int deviceid = datain[dataindex];
 							if (dataindex + 1 < datain.Length) {
 								dataindex++;
 								switch (action) {
 									case 0x01: {
-										switch (devideid) {
+										switch (deviceid) {
 											case 0x01: {
 												//超声波
 												subsensordistance[] ss = M.gameObject.GetComponentsInChildren<subsensordistance>();
@@ -257,14 +257,14 @@ public class gateway : MonoBehaviour
 									}
 									break;
 									case 0x02: {
-										switch (devideid) {
+										switch (deviceid) {
 											case 0x0B: {
 												//舵机
 												int port = datain[dataindex]; //端口
 												int slot = datain[dataindex + 1];
 												// Angle 0..180 maps to target -90..90; 90 centres
 												// the servo.
-												char angle = (char)datain[dataindex + 2]; //角度 0-180
+												int angle = datain[dataindex + 2]; //角度 0-180
 												subbasicrotation[] ss = M.gameObject.GetComponentsInChildren<subbasicrotation>();
 												if (ss.Length == 1) {
 													ss[0].targetposition = angle - 90;
@@ -419,12 +419,12 @@ public class gateway : MonoBehaviour
 						int action = datain[dataindex];
 						if (dataindex + 1 < datain.Length) {
 							dataindex++;
-							int devideid = datain[dataindex];
+							int deviceid = datain[dataindex];
 							if (dataindex + 1 < datain.Length) {
 								dataindex++;
 								switch (action) {
 									case 0x01: {
-										switch (devideid) {
+										switch (deviceid) {
 											case 0x06: {
 												//陀螺仪
 												int axis = datain[7];
@@ -572,7 +572,7 @@ public class gateway : MonoBehaviour
 									}
 									break;
 									case 0x02: {
-										switch (devideid) {
+										switch (deviceid) {
 											case 0x05: {
 												//电机
 												if (dataindex + 4 <= datain.Length) {
@@ -631,11 +631,11 @@ public class gateway : MonoBehaviour
 												// payload is exactly 12 bytes. For one LED it stops
 												// at the first one that changed.
 												if (ss.Length==12 && datain.Length == 12) {
-													string disapileds = "led" + datain[8].ToString();
+													string ledname = "led" + datain[8].ToString();
 													for (int i=0;i<12;i++) {
 														misubdevice msubdevice = ss[i].GetComponent<misubdevice>();
 														if (msubdevice !=null) {
-															if (datain[8] == 0 || msubdevice.subdevicename==disapileds) {
+															if (datain[8] == 0 || msubdevice.subdevicename==ledname) {
 																Color32 cc = new Color32(datain[9], datain[10], datain[11], 255);
 																if (cc.r != ss[i].ledcolor.r || cc.g != ss[i].ledcolor.g || cc.b != ss[i].ledcolor.b) {
 																	ss[i].ledcolor = cc;
