@@ -357,7 +357,7 @@ public class subbasicrotation : MonoBehaviour, IFunction
         System.Collections.Generic.IDictionary<string, object> namedArguments)
     {
         if (!usespring)
-            return ((object)(null));
+            return null;
 
         if (_importloaded[0] == 0)
             throw new PythonSharp.Exceptions.TypeError("no module imported for " + fname);
@@ -374,10 +374,10 @@ public class subbasicrotation : MonoBehaviour, IFunction
             float.TryParse(arguments[0].ToString(), out val);
 
             // do the job
-            targetposition = (float) val;
+            targetposition = val;
         }
 
-        return ((object)(null)); // we need nothing in return
+        return null; // we need nothing in return
     }
 
 

@@ -139,11 +139,11 @@ public class subbasicrotationex : MonoBehaviour,IFunction
             hj.massScale=massscale;
             hj.connectedMassScale=massscaleparent;
             hj.axis=rotationaxis;
-            Rigidbody rrr = GetComponent<Rigidbody>();
-            if(rrr)
+            Rigidbody rb = GetComponent<Rigidbody>();
+            if(rb)
             {
-                rrr.velocity=new Vector3(0.0f,0.0f,0.0f);
-                rrr.angularVelocity=new Vector3(0.0f,0.0f,0.0f);
+                rb.velocity=new Vector3(0.0f,0.0f,0.0f);
+                rb.angularVelocity=new Vector3(0.0f,0.0f,0.0f);
             }
             // With no linked name the hinge attaches to the parent's Rigidbody, which spawned()
             // requires to exist. A name that is not found shows a message and leaves the joint
@@ -158,10 +158,10 @@ public class subbasicrotationex : MonoBehaviour,IFunction
             }
             else
             {
-                GameObject xx=getobjectfromname(root,otherobjectname);
-                if(xx)
+                GameObject linked=getobjectfromname(root,otherobjectname);
+                if(linked)
                 {
-                    hj.connectedBody=xx.GetComponent<Rigidbody>();
+                    hj.connectedBody=linked.GetComponent<Rigidbody>();
                     // changes the subsystem anchor to avoid a jump
                     Vector3 vv=new Vector3(hj.anchor.x,hj.anchor.y,hj.anchor.z);
                     hj.anchor=new Vector3(hj.anchor.x,hj.anchor.y+10.00f,hj.anchor.z);
@@ -175,11 +175,11 @@ public class subbasicrotationex : MonoBehaviour,IFunction
                 }
             }
         }
-        Rigidbody rr = GetComponent<Rigidbody>();
-        if(rr)
+        Rigidbody rb2 = GetComponent<Rigidbody>();
+        if(rb2)
         {
-            rr.velocity=new Vector3(0.0f,0.0f,0.0f);
-            rr.angularVelocity=new Vector3(0.0f,0.0f,0.0f);
+            rb2.velocity=new Vector3(0.0f,0.0f,0.0f);
+            rb2.angularVelocity=new Vector3(0.0f,0.0f,0.0f);
         }
         // Runs last so that usespring, spring, damper and target from the fields overwrite
         // whatever the joint held.
@@ -216,9 +216,9 @@ public class subbasicrotationex : MonoBehaviour,IFunction
             return o;
         for(int i=0;i<o.transform.childCount;i++)
         {
-            GameObject xx=getobjectfromname(o.transform.GetChild(i).gameObject,name);
-            if(xx!=null)
-                return xx;
+            GameObject go=getobjectfromname(o.transform.GetChild(i).gameObject,name);
+            if(go!=null)
+                return go;
         }
         return null;
     }
@@ -445,17 +445,17 @@ public class subbasicrotationex : MonoBehaviour,IFunction
         }
 
         for(int i=0;i<props.Length;i++)
-            props[i].go=(GameObject)this.gameObject;
+            props[i].go=this.gameObject;
         
         if(mbs)
         {
-            mbs._externspawned+=new msubsystem.externspawned(spawned);
-            mbs._externcoldstart+=new msubsystem.externcoldstart(coldstart);
-            mbs._externgetprops+=new msubsystem.externgetprops(getprops);
-            mbs._externplay+=new msubsystem.externplay(play);
-            mbs._externstop+=new msubsystem.externstop(stop);
-            mbs._externrefresh+=new msubsystem.externstop(refresh);
-            mbs._externinitialize+=new msubsystem.externstop(initialize);
+            mbs._externspawned+=spawned;
+            mbs._externcoldstart+=coldstart;
+            mbs._externgetprops+=getprops;
+            mbs._externplay+=play;
+            mbs._externstop+=stop;
+            mbs._externrefresh+=refresh;
+            mbs._externinitialize+=initialize;
         }
         pleaselinktostub=1;
     }
@@ -657,11 +657,11 @@ public class subbasicrotationex : MonoBehaviour,IFunction
         // free.
         if(perfectjoint==true && Physics.autoSimulation)
         {
-            Rigidbody rrr = GetComponent<Rigidbody>();
-            if(rrr)
+            Rigidbody rb = GetComponent<Rigidbody>();
+            if(rb)
             {
-                rrr.velocity=new Vector3(0.0f,0.0f,0.0f);
-                rrr.angularVelocity=new Vector3(0.0f,0.0f,0.0f);
+                rb.velocity=new Vector3(0.0f,0.0f,0.0f);
+                rb.angularVelocity=new Vector3(0.0f,0.0f,0.0f);
             }
             this.gameObject.transform.localPosition=new Vector3(_localX,_localY,_localZ);
         }
@@ -688,20 +688,20 @@ public class subbasicrotationex : MonoBehaviour,IFunction
                 pleaselinktostub--;
                 if(pleaselinktostub==0)
                 {
-                    sbs.sgetscratchblockandcats+=new substub.ips_getscratchblocksandcats(getscratchblockandcats);
-                    sbs.sexterncycle+=new substub.ips_externcycle(externcycle);
-                    sbs.sexternsimnoprog+=new substub.ips_externsimnoprog(simnoprog);
-                    sbs.sexternsim+=new substub.ips_externsim(sim);
-                    sbs.sgetstartprog+=new substub.ips_getstartprog(getstartprog);
-                    sbs.saddpfunctions+=new substub.ips_addpfunctions(addpfunctions);
-                    sbs.simportloaded+=new substub.ips_importloaded(importloaded);
-                    sbs.sgetpwords+=new substub.ips_getpwords(getpwords);
-                    sbs.sgetrkeywords+=new substub.ips_getrkeywords(getrkeywords);
-                    sbs.sexterntouis+=new substub.ips_externtouis(touis);
-                    sbs.sexterntouis2+=new substub.ips_externtouis2(touis2);
-                    sbs.sexternfromuis+=new substub.ips_externfromuis(fromuis);
-                    sbs.ssetauto+=new substub.ips_externsetauto(setauto);
-                    sbs.ssetmanu+=new substub.ips_externsetmanu(setmanu);
+                    sbs.sgetscratchblockandcats+=getscratchblockandcats;
+                    sbs.sexterncycle+=externcycle;
+                    sbs.sexternsimnoprog+=simnoprog;
+                    sbs.sexternsim+=sim;
+                    sbs.sgetstartprog+=getstartprog;
+                    sbs.saddpfunctions+=addpfunctions;
+                    sbs.simportloaded+=importloaded;
+                    sbs.sgetpwords+=getpwords;
+                    sbs.sgetrkeywords+=getrkeywords;
+                    sbs.sexterntouis+=touis;
+                    sbs.sexterntouis2+=touis2;
+                    sbs.sexternfromuis+=fromuis;
+                    sbs.ssetauto+=setauto;
+                    sbs.ssetmanu+=setmanu;
                 }
             }
         }

@@ -174,11 +174,11 @@ public class subbasictranslationex : MonoBehaviour, IFunction
 			myj.MassScale = massscale;
 			myj.ConnectedMassScale = massscaleparent;
 			myj.Axis = translationaxis;
-			Rigidbody dd = GetComponent<Rigidbody>();
-			if(dd)
+			Rigidbody rb = GetComponent<Rigidbody>();
+			if(rb)
 			{
-				dd.velocity = new Vector3(0, 0, 0);
-				dd.angularVelocity = new Vector3(0, 0, 0);
+				rb.velocity = new Vector3(0, 0, 0);
+				rb.angularVelocity = new Vector3(0, 0, 0);
 			}
 			// An empty name links to the parent; spawned rejects parts whose parent has no
 			// Rigidbody.
@@ -198,11 +198,11 @@ public class subbasictranslationex : MonoBehaviour, IFunction
 				}
 			}
 		}
-		Rigidbody d = GetComponent<Rigidbody>();
-		if(d)
+		Rigidbody rb2 = GetComponent<Rigidbody>();
+		if(rb2)
 		{
-			d.velocity = new Vector3(0, 0, 0);
-			d.angularVelocity = new Vector3(0, 0, 0);
+			rb2.velocity = new Vector3(0, 0, 0);
+			rb2.angularVelocity = new Vector3(0, 0, 0);
 		}
 		refresh();
 	}
@@ -448,7 +448,7 @@ public class subbasictranslationex : MonoBehaviour, IFunction
 			// A value that does not parse leaves v at 0, so the target becomes 0 cm rather than
 			// raising an error.
 			float.TryParse(arguments[0].ToString(), out v);
-			progtargetposition = (float)v;
+			progtargetposition = v;
 		}
 		return null;
 	}
@@ -555,7 +555,7 @@ public class subbasictranslationex : MonoBehaviour, IFunction
 
 	private void setmanu()
 	{
-		sl.enabled = true;;
+		sl.enabled = true;
 	}
 	private void setauto()
 	{
