@@ -20,7 +20,7 @@ public class deviceselector : MonoBehaviour {
 	public Dropdown oldcats;
 	static Dropdown goldcats;
 	public InputField filter;
-	List<Dropdown.OptionData> pleasaddcats;
+	List<Dropdown.OptionData> pleaseaddcats;
 	List<int> catoriindex;
 	public GameObject olditemlistparent;
 	static int pleasefillitems;
@@ -111,12 +111,12 @@ public class deviceselector : MonoBehaviour {
 
 		if (pleaseaddcatpos == -1) {
 			gcats.m_cellContainer.Clear();
-			pleasaddcats = new List<Dropdown.OptionData>();
+			pleaseaddcats = new List<Dropdown.OptionData>();
 			catoriindex = new List<int>();
 			for (int i = 0; i < oldcats.options.Count; i++) {
 				Dropdown.OptionData oo = new Dropdown.OptionData(oldcats.options[i].text);
 				catoriindex.Add(i);
-				pleasaddcats.Add(oo);
+				pleaseaddcats.Add(oo);
 			}
 
 			// Bubble sort that restarts from the front after every swap. It compares with "< 0",
@@ -125,14 +125,14 @@ public class deviceselector : MonoBehaviour {
 			bool swapped = true;
 			while (swapped) {
 				swapped = false;
-				for (int i = 0; i < pleasaddcats.Count - 1; i++) {
-					if (string.Compare(pleasaddcats[i].text, pleasaddcats[i + 1].text, StringComparison.OrdinalIgnoreCase)<0) {
+				for (int i = 0; i < pleaseaddcats.Count - 1; i++) {
+					if (string.Compare(pleaseaddcats[i].text, pleaseaddcats[i + 1].text, StringComparison.OrdinalIgnoreCase)<0) {
 						int m = catoriindex[i];
-						var optdt = pleasaddcats[i];
+						var optdt = pleaseaddcats[i];
 						catoriindex[i] = catoriindex[i + 1];
-						pleasaddcats[i] = pleasaddcats[i + 1];
+						pleaseaddcats[i] = pleaseaddcats[i + 1];
 						catoriindex[i + 1] = m;
-						pleasaddcats[i + 1] = optdt;
+						pleaseaddcats[i + 1] = optdt;
 						swapped = true;
 						break;
 					}
@@ -143,10 +143,10 @@ public class deviceselector : MonoBehaviour {
 		}
 		// One category cell is added per tick. When all are added, the state returns to idle and
 		// the cell matching lastcat is checked.
-		if (pleaseaddcatpos >= 0 && pleasaddcats != null) {
-			if (pleaseaddcatpos >= pleasaddcats.Count) {
+		if (pleaseaddcatpos >= 0 && pleaseaddcats != null) {
+			if (pleaseaddcatpos >= pleaseaddcats.Count) {
 				catoriindex = null;
-				pleasaddcats = null;
+				pleaseaddcats = null;
 				pleaseaddcatpos = -2;
 				for (int i = 0; i < cats.m_cellContainer.Count; i++) {
 					if (cats.m_cellContainer[i].GetComponent<CellController>()._desc.text == lastcat) {
@@ -158,7 +158,7 @@ public class deviceselector : MonoBehaviour {
 				}
 				return;
 			}
-			cats.AddCell(pleaseaddcatpos, mirandamain.tolanguagespecific2(pleasaddcats[pleaseaddcatpos].text), oldcats.gameObject, catoriindex[pleaseaddcatpos],0);
+			cats.AddCell(pleaseaddcatpos, mirandamain.tolanguagespecific2(pleaseaddcats[pleaseaddcatpos].text), oldcats.gameObject, catoriindex[pleaseaddcatpos],0);
 			++pleaseaddcatpos;
 		}
 	}
@@ -205,7 +205,7 @@ public class deviceselector : MonoBehaviour {
 		
 	}
 	public void oncloseselector() {
-		// Resetting this to 0 with pleasaddcats still set resumes adding any leftover cells on the
+		// Resetting this to 0 with pleaseaddcats still set resumes adding any leftover cells on the
 		// next open; the list is null once a rebuild has finished.
 		pleaseaddcatpos = 0;
 		panel.SetActive(false);

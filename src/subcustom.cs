@@ -35,7 +35,7 @@ public partial class subcustom : MonoBehaviour
     int pleaseprocesscamera;
     bool pleaseprocesslights;
 
-    List<GameObject> toberactivated = new List<GameObject>();
+    List<GameObject> tobereactivated = new List<GameObject>();
 
     props.prop[] getprops()
     {
@@ -90,18 +90,18 @@ public partial class subcustom : MonoBehaviour
     {
         // Lights hidden by Update are re-enabled on destruction; errors are ignored, since an
         // object may already have been destroyed.
-        for (int i = 0; i < toberactivated.Count; i++)
+        for (int i = 0; i < tobereactivated.Count; i++)
         {
             try
             {
-                toberactivated[i].SetActive(true);
+                tobereactivated[i].SetActive(true);
             }
             catch (Exception)
             {
             }
         }
 
-        toberactivated = new List<GameObject>();
+        tobereactivated = new List<GameObject>();
 
         if (scenePath != null && scenePath.Length != 0)
         {
@@ -210,26 +210,26 @@ public partial class subcustom : MonoBehaviour
     {
         if (pleaseprocesslights)
         {
-            Light[] AAFOL = FindObjectsOfType<Light>();
+            Light[] lights = FindObjectsOfType<Light>();
             int indice = -1;
             int iL;
-            for (iL = 0; iL < AAFOL.Length; iL++)
+            for (iL = 0; iL < lights.Length; iL++)
             {
                 // The scene's own Directional Light objects are hidden only when a Replace
                 // Directional Light exists, and recorded so OnDestroy can restore them.
-                if (AAFOL[iL].name == "Replace Directional Light")
+                if (lights[iL].name == "Replace Directional Light")
                 {
                     indice = iL;
                 }
             }
             if (indice != -1)
             {
-                for (iL = 0; iL < AAFOL.Length; iL++)
+                for (iL = 0; iL < lights.Length; iL++)
                 {
-                    if (AAFOL[iL].name == "Directional Light")
+                    if (lights[iL].name == "Directional Light")
                     {
-                        toberactivated.Add(AAFOL[iL].gameObject);
-                        AAFOL[iL].gameObject.SetActive(false);
+                        tobereactivated.Add(lights[iL].gameObject);
+                        lights[iL].gameObject.SetActive(false);
                     }
                 }
             }
@@ -238,36 +238,36 @@ public partial class subcustom : MonoBehaviour
         }
         if (pleaseprocesscamera != 0)
         {
-            Camera[] AAFOC;
+            Camera[] cameras;
 
-            int indexo = -1;
-            int indexs = -1;
+            int indexmain = -1;
+            int indexscene = -1;
 
-            AAFOC = FindObjectsOfType<Camera>();
-            for (int i = 0; i < AAFOC.Length; i++)
+            cameras = FindObjectsOfType<Camera>();
+            for (int i = 0; i < cameras.Length; i++)
             {
-                if (AAFOC[i].name == "Main Camera")
+                if (cameras[i].name == "Main Camera")
                 {
-                    indexo = i;
+                    indexmain = i;
                 }
-                if (AAFOC[i].name == "Camera")
+                if (cameras[i].name == "Camera")
                 {
-                    indexs = i;
+                    indexscene = i;
                 }
             }
 
             // When both cameras exist, Main Camera takes the pose of the scene's Camera, whose
             // camera and audio listener are disabled so only one renders and listens.
-            if ((indexs != -1) && (indexo != -1))
+            if ((indexscene != -1) && (indexmain != -1))
             {
-                AAFOC[indexo].transform.position = new Vector3(AAFOC[indexs].transform.position.x, AAFOC[indexs].transform.position.y, AAFOC[indexs].transform.position.z);
-                AAFOC[indexo].transform.rotation = new Quaternion(AAFOC[indexs].transform.rotation.x, AAFOC[indexs].transform.rotation.y, AAFOC[indexs].transform.rotation.z, AAFOC[indexs].transform.rotation.w);
+                cameras[indexmain].transform.position = new Vector3(cameras[indexscene].transform.position.x, cameras[indexscene].transform.position.y, cameras[indexscene].transform.position.z);
+                cameras[indexmain].transform.rotation = new Quaternion(cameras[indexscene].transform.rotation.x, cameras[indexscene].transform.rotation.y, cameras[indexscene].transform.rotation.z, cameras[indexscene].transform.rotation.w);
 
-                Camera scom = AAFOC[indexs].gameObject.GetComponent<Camera>();
+                Camera scom = cameras[indexscene].gameObject.GetComponent<Camera>();
                 if (scom)
                     scom.enabled = false;
 
-                AudioListener alc = AAFOC[indexs].gameObject.GetComponent<AudioListener>();
+                AudioListener alc = cameras[indexscene].gameObject.GetComponent<AudioListener>();
                 if (alc)
                     alc.enabled = false;
 
@@ -275,13 +275,13 @@ public partial class subcustom : MonoBehaviour
                 // passes keep it active but disabled.
                 if (pleaseprocesscamera == 1)
                 {
-                    AAFOC[indexs].gameObject.SetActive(false);
+                    cameras[indexscene].gameObject.SetActive(false);
                 }
             }
 
-            if ((AAFOC != null) && (indexs != -1) && (indexo != -1))
+            if ((cameras != null) && (indexscene != -1) && (indexmain != -1))
             {
-                AAFOC[indexo].transform.position = AAFOC[indexs].transform.position;
+                cameras[indexmain].transform.position = cameras[indexscene].transform.position;
             }
             // Leaves the flag at 2, so the camera pose is copied every frame after the first pass.
             pleaseprocesscamera = 2;
