@@ -151,7 +151,7 @@ public class subbasicbody : MonoBehaviour
     {
         // A colour with all four channels zero is treated as unset and replaced by the default
         // opaque yellow-orange (250, 198, 0, 255).
-        if (shapecolor.r == 0&shapecolor.g == 0 &&shapecolor.b == 0 &&shapecolor.a == 0)
+        if (shapecolor.r == 0 && shapecolor.g == 0 && shapecolor.b == 0 && shapecolor.a == 0)
             shapecolor = new Color32(250, 198, 0, 255);
 
         setbodycolor(shapecolor);
@@ -240,11 +240,11 @@ public class subbasicbody : MonoBehaviour
 
             Vector3 posi = new Vector3(0, 0, 0);
             mirandamain.pop(ref b, ref pos, ref posi);
-            transform.position = new Vector3(posi.x, posi.y, posi.z);
+            transform.position = posi;
 
             Quaternion rotat = new Quaternion();
             mirandamain.pop(ref b, ref pos, ref rotat);
-            transform.rotation = new Quaternion(rotat.x, rotat.y, rotat.z, rotat.w);
+            transform.rotation = rotat;
         }
     }
 

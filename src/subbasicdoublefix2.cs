@@ -71,7 +71,7 @@ public class subbasicdoublefix2 : MonoBehaviour
         if (fj)
         {
             // ANTI BUG UNITY: if there was a mass factor, we need to recompute the initial transformation in the parent space
-            Vector3 va = new Vector3(fj.anchor.x, fj.anchor.y, fj.anchor.z);
+            Vector3 va = fj.anchor;
             // Writing a different anchor and then the original forces the joint to take its anchor
             // again. The net anchor is unchanged.
             fj.anchor = new Vector3(fj.anchor.x, fj.anchor.y + 10, fj.anchor.z);

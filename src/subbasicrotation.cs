@@ -82,7 +82,7 @@ public class subbasicrotation : MonoBehaviour, IFunction
         if (hj)
         {
             // ANTI BUG UNITY: if there was a mass factor, we need to recompute the initial transformation in the parent space
-            Vector3 va = new Vector3(hj.anchor.x, hj.anchor.y, hj.anchor.z);
+            Vector3 va = hj.anchor;
             hj.anchor = new Vector3(hj.anchor.x, hj.anchor.y + 10, hj.anchor.z);
             hj.anchor = va;
 

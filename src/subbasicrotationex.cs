@@ -152,7 +152,7 @@ public class subbasicrotationex : MonoBehaviour,IFunction
             {
                 hj.connectedBody=this.transform.parent.gameObject.GetComponent<Rigidbody>();
                 // changes the subsystem anchor to avoid a jump
-                Vector3 vv=new Vector3(hj.anchor.x,hj.anchor.y,hj.anchor.z);
+                Vector3 vv=hj.anchor;
                 hj.anchor=new Vector3(hj.anchor.x,hj.anchor.y+10.00f,hj.anchor.z);
                 hj.anchor=vv;
             }
@@ -163,7 +163,7 @@ public class subbasicrotationex : MonoBehaviour,IFunction
                 {
                     hj.connectedBody=linked.GetComponent<Rigidbody>();
                     // changes the subsystem anchor to avoid a jump
-                    Vector3 vv=new Vector3(hj.anchor.x,hj.anchor.y,hj.anchor.z);
+                    Vector3 vv=hj.anchor;
                     hj.anchor=new Vector3(hj.anchor.x,hj.anchor.y+10.00f,hj.anchor.z);
                     hj.anchor=vv;
                 }

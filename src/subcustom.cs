@@ -260,8 +260,8 @@ public partial class subcustom : MonoBehaviour
             // camera and audio listener are disabled so only one renders and listens.
             if ((indexscene != -1) && (indexmain != -1))
             {
-                cameras[indexmain].transform.position = new Vector3(cameras[indexscene].transform.position.x, cameras[indexscene].transform.position.y, cameras[indexscene].transform.position.z);
-                cameras[indexmain].transform.rotation = new Quaternion(cameras[indexscene].transform.rotation.x, cameras[indexscene].transform.rotation.y, cameras[indexscene].transform.rotation.z, cameras[indexscene].transform.rotation.w);
+                cameras[indexmain].transform.position = cameras[indexscene].transform.position;
+                cameras[indexmain].transform.rotation = cameras[indexscene].transform.rotation;
 
                 Camera scom = cameras[indexscene].gameObject.GetComponent<Camera>();
                 if (scom)
