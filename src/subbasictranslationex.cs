@@ -75,10 +75,10 @@ public class subbasictranslationex : MonoBehaviour, IFunction
 	private float _localRX;
 	private float _localRY;
 	private float _localRZ;
-	private float _localRX_;
-	private float _localRY_;
-	private float _localRZ_;
-	private float _localRW_;
+	private float _localQX;
+	private float _localQY;
+	private float _localQZ;
+	private float _localQW;
 
 	private int dom = -1;
 	private bool notfirsttime;
@@ -615,7 +615,7 @@ public class subbasictranslationex : MonoBehaviour, IFunction
 				rb.velocity = new Vector3(0, 0, 0);
 				rb.angularVelocity = new Vector3(0, 0, 0);
 			}
-			gameObject.transform.localRotation = new Quaternion(_localRX_, _localRY_, _localRZ_, _localRW_);
+			gameObject.transform.localRotation = new Quaternion(_localQX, _localQY, _localQZ, _localQW);
 		}
 
 		// Pose is captured only while simulation is stopped, giving the rest pose used by the
@@ -628,10 +628,10 @@ public class subbasictranslationex : MonoBehaviour, IFunction
 			_localRX = transform.localEulerAngles.x;
 			_localRY = transform.localEulerAngles.y;
 			_localRZ = transform.localEulerAngles.z;
-			_localRX_ = transform.localRotation.x;
-			_localRY_ = transform.localRotation.y;
-			_localRZ_ = transform.localRotation.z;
-			_localRW_ = transform.localRotation.w;
+			_localQX = transform.localRotation.x;
+			_localQY = transform.localRotation.y;
+			_localQZ = transform.localRotation.z;
+			_localQW = transform.localRotation.w;
 		}
 
 		if(pleaselinktostub > 0)
