@@ -88,14 +88,14 @@ public class subbasicbody : MonoBehaviour
 
     void coldstart()
     {
-        MeshFilter mrc = GetComponent<MeshFilter>();
+        MeshFilter mf = GetComponent<MeshFilter>();
         MeshCollider mcol = GetComponent<MeshCollider>();
 
-        if (mrc && mcol)
+        if (mf && mcol)
         {
             // The collider takes the filter's mesh so collisions follow the displayed shape;
             // skipped when either component is absent.
-            mcol.sharedMesh = mrc.mesh;
+            mcol.sharedMesh = mf.mesh;
         }
     }
 
